@@ -1,0 +1,9 @@
+/// <summary>
+/// Collider shape used for an obstacle.
+/// </summary>
+public enum EObstacleCollisionShape
+{
+	Sphere,
+	Capsule,
+	Box,
+}
