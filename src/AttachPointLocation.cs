@@ -3,8 +3,12 @@
 /// </summary>
 public enum AttachPointLocation
 {
-    Front,
-    Left,
-    Right,
-    Back
+	FrontLeft,
+	FrontCenter,
+	FrontRight,
+	Left,
+	Right,
+	Rear,
+	Back,
+	Front
 }//enum AttachPointLocation

@@ -3,18 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-public enum AttachPointLocation
-{
-	FrontLeft,
-	FrontCenter,
-	FrontRight,
-	Left,
-	Right,
-	Rear,
-	Back,
-	Front
-}
-
 [Serializable]
 public class AttachPoint
 {

@@ -135,9 +135,9 @@ public class Tile : MonoBehaviour
 
             // Immovable obstacles are skipped near the x or z axes, so the count actually spawned
             // can be lower than rolled.
-            if (Mathf.Abs(coordinate.x) < 3 || Mathf.Abs(coordinate.z) < 3)
+            if (Mathf.Abs(coordinate.x) < 3 || Mathf.Abs(coordinate.y) < 3)
             {
-                if (obstacle && obstacle.mobility == ObstacleMobility.Immovable)
+                if (obstacle && obstacle.mobility == EObstacleMobility.Static)
                 {
                     continue; // don't instantiate
                 }
