@@ -163,8 +163,8 @@ public class EnemyMovement : MonoBehaviour
                 }
                 Cohesion(RelevantEnemies, CohesionWeight);
                 break;
-            // Flock is never called here, so this state adds no steering.
             case EBEHAVIOUR.FLOCK:
+                Flock(AllEnemies);
                 break;
             case EBEHAVIOUR.FOLLOW_LEADER:
                 FollowLeader(AllEnemies, TargetPos);
