@@ -110,9 +110,8 @@ public class EnemySpawnManager : MonoBehaviour
         float OffsetAngle = UnityEngine.Random.Range(-SpawnAngleOffsetRange, SpawnAngleOffsetRange);
 
         Vector3 SpawnPoint = Player.transform.forward * SpawnDistance + Player.transform.position;
-        // Rotation is applied to the world-space point, so the pivot depends on what
-        // Utilities.Rotated rotates about, not necessarily the player.
-        SpawnPoint = Utilities.Rotated(SpawnPoint, 0.0f, OffsetAngle, 0.0f);
+        // Turned about the player, so the point stays SpawnDistance away within the offset angle.
+        SpawnPoint = Utilities.Rotated(SpawnPoint, 0.0f, OffsetAngle, 0.0f, Player.transform.position);
         return SpawnPoint;
     }
 
