@@ -78,12 +78,13 @@ public static class GameScene
             new AttachPoint { Location = AttachPointLocation.Back, Point = Make("BackPoint", car.transform, 0, 0.5f, -2.5f) },
         });
 
-        // The intro: the start house, the fence on the drive-in path and the trigger past it.
+        // The intro: the start house area, with the trigger at its end, and the fence on the drive-in
+        // path.
         var startHouse = Make("StartHouse", null, 0, 0, -28);
         var fence = Make("Fence", null, 0, 1, -14);
         Box(fence, new Vector3(6, 2, 0.5f), 0, true);
         Add<SimpleExplodingFence>(fence, "ExplodingPrefab", Broken("BrokenFence", p));
-        var intro = Make("IntroTrigger", null, 0, 1, -8);
+        var intro = Make("IntroTrigger", startHouse.transform, 0, 1, 20);
         Box(intro, new Vector3(10, 4, 1), 0, true);
         var introController = Add<IntroController>(intro, "StartHouseArea", startHouse, "mainCam", mainCam, "introCam", introCam, "Car", input);
 
