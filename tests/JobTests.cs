@@ -196,7 +196,7 @@ public class JobTests : SceneTest
     }
 
     [Fact]
-    public void HitsWithinASecondBuildACombaThatIsBankedASecondLater()
+    public void HitsWithinASecondBuildAComboThatIsBankedASecondLater()
     {
         Play();
         Car.GetComponent<CarUpgradeController>().AttachWeapon(WeaponType.WreckingBall);
