@@ -89,8 +89,9 @@ public static class Program
             default:
                 return Commands;
         }
-        if (!HasQuit)
-            Engine.Frame(FrameTime);
+        if (HasQuit)
+            return "[quit]";
+        Engine.Frame(FrameTime);
         return Screen();
     }
 
