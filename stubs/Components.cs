@@ -121,7 +121,7 @@ namespace UnityEngine
         [SerializeField] Material[] materialsValue = new Material[1];
 
         public Material material { get => materialsValue[0]; set => materialsValue[0] = value; }
-        public Material[] materials { get => materialsValue; set => materialsValue = value; }
+        public Material[] materials => materialsValue;
     }
 
     public class MeshRenderer : Renderer { }
@@ -135,7 +135,7 @@ namespace UnityEngine
     {
         public Mesh mesh;
 
-        public Mesh sharedMesh { get => mesh; set => mesh = value; }
+        public Mesh sharedMesh => mesh;
     }
 
     public class Animator : Behaviour

@@ -219,7 +219,6 @@ namespace UnityEngine
             .Select(line => line.Substring(4).Trim()).ToArray();
 
         public static int NameToLayer(string layerName) => Array.IndexOf(Names, layerName);
-        public static string LayerToName(int layer) => layer >= 0 && layer < Names.Length ? Names[layer] : "";
 
         public static int GetMask(params string[] layerNames) =>
             layerNames.Select(NameToLayer).Where(i => i >= 0).Aggregate(0, (mask, i) => mask | 1 << i);
@@ -277,7 +276,7 @@ namespace UnityEngine
                 for (int j = i + 1; j < colliders.Length; j++)
                 {
                     var (a, b) = (colliders[i], colliders[j]);
-                    if ((a.body == null && b.body == null) || a.body == b.body || !a.bounds.Intersects(b.bounds))
+                    if (a.body == b.body || !a.bounds.Intersects(b.bounds))
                         continue;
                     var pair = (a.collider, b.collider);
                     now.Add(pair);
