@@ -3,12 +3,12 @@
 /// </summary>
 public enum AttachPointLocation
 {
-	FrontLeft,
-	FrontCenter,
-	FrontRight,
-	Left,
-	Right,
-	Rear,
-	Back,
-	Front
+    FrontLeft,
+    FrontCenter,
+    FrontRight,
+    Left,
+    Right,
+    Rear,
+    Back,
+    Front
 }//enum AttachPointLocation
