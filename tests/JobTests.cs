@@ -137,9 +137,8 @@ public class JobTests : SceneTest
     {
         Play();
         Do("move 0 1", "wait 2");
-        string heard = Heard("wait 0.02");
         GameObject enemy = Enemy(CarAt + new Vector3(0, 2, 4));
-        heard = Heard("wait 0.05");
+        string heard = Heard("wait 0.05");
         Assert.Contains("[sound] Pop", heard);
         Assert.Contains("[sound] Slap", heard);
         Assert.Contains("[camera] impulse from Bump", heard);
@@ -290,9 +289,8 @@ public class JobTests : SceneTest
     {
         Play();
         Do("wait 0.1");
-        string heard = Heard("wait 0.02");
         Obstacle crate = Obstacle(EObstacleMobility.Destructable, CarAt + new Vector3(0, -0.6f, 3.5f), hasItem: true);
-        heard = Heard("wait 0.1");
+        string heard = Heard("wait 0.1");
         Assert.Contains("[sound] WoodBreak", heard);
         Assert.True(crate == null);
         Assert.Equal(0.5f, Car.boostMeter);
