@@ -147,7 +147,10 @@ public static class GameScene
         return component;
     }
 
-    static void Set(object target, params object[] fields)
+    /// <summary>
+    /// Fills fields by name and value pairs; an enum field takes its value's name.
+    /// </summary>
+    public static void Set(object target, params object[] fields)
     {
         for (int i = 0; i < fields.Length; i += 2)
         {

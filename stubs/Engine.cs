@@ -190,12 +190,18 @@ namespace UnityEngine
         static void Disable(GameObject go)
         {
             foreach (Component c in go.components.ToArray())
-            {
-                routines.RemoveAll(r => r.owner == (object)c);
-                Disable(c);
-            }
+                Stop(c);
             foreach (Transform child in go.transform.children.ToArray())
                 Disable(child.gameObject);
+        }
+
+        /// <summary>
+        /// Ends the component's coroutines and disables it, as deactivation and Destroy do.
+        /// </summary>
+        static void Stop(Component c)
+        {
+            routines.RemoveAll(r => r.owner == (object)c);
+            Disable(c);
         }
 
         static void Disable(Component c)
@@ -233,25 +239,24 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Runs the routine to its next yield; false once it has ended.
+        /// Runs the routine to its next yield; an ended routine is dropped.
         /// </summary>
-        static bool Advance(Routine routine)
+        static void Advance(Routine routine)
         {
             routines.Remove(routine);
             try
             {
                 if (!routine.body.MoveNext())
-                    return false;
+                    return;
             }
             catch (Exception e)
             {
                 Console.WriteLine("[exception] " + e);
-                return false;
+                return;
             }
             routine.resumeAt = routine.body.Current is WaitForSeconds wait ? Time.time + wait.seconds : Time.time;
             routine.frame = frameCount;
             routines.Add(routine);
-            return true;
         }
 
         static void RunCoroutines()
@@ -282,8 +287,7 @@ namespace UnityEngine
                     doomed.Add((Component)obj);
                 foreach (Component c in doomed)
                 {
-                    routines.RemoveAll(r => r.owner == (object)c);
-                    Disable(c);
+                    Stop(c);
                     if (c.awoken)
                         Send(c, "OnDestroy");
                 }

@@ -58,11 +58,7 @@ public abstract class SceneTest
 
     protected static T Get<T>(object target, string field) => (T)Field(target.GetType(), field).GetValue(target);
 
-    protected static void Set(object target, string field, object value)
-    {
-        FieldInfo f = Field(target.GetType(), field);
-        f.SetValue(target, value is string name && f.FieldType.IsEnum ? Enum.Parse(f.FieldType, name) : value);
-    }
+    protected static void Set(object target, string field, object value) => GameScene.Set(target, field, value);
 
     protected static object Call(object target, string method, params object[] arguments) =>
         target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
