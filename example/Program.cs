@@ -22,8 +22,13 @@ public static class Program
 
     public static void Main(string[] args)
     {
-        int seedAt = Array.IndexOf(args, "--seed");
-        Start(seedAt >= 0 ? int.Parse(args[seedAt + 1]) : (int?)null, args.Contains("--skip-intro"));
+        int seedAt = Array.IndexOf(args, "--seed"), seed = 0;
+        if (seedAt >= 0 && !int.TryParse(args.ElementAtOrDefault(seedAt + 1), NumberStyles.Integer, CultureInfo.InvariantCulture, out seed))
+        {
+            Console.WriteLine("arguments: [--seed N] [--skip-intro]");
+            Environment.Exit(1);
+        }
+        Start(seedAt >= 0 ? seed : (int?)null, args.Contains("--skip-intro"));
         Console.WriteLine(Screen());
         string line;
         while (!HasQuit && (line = Console.ReadLine()) != null)
@@ -67,8 +72,8 @@ public static class Program
             case "quit":
                 input.OnQuit(press);
                 break;
-            case "move" when words.Length == 3:
-                var stick = new Vector2(Mathf.Clamp(Number(words[1]), -1f, 1f), Mathf.Clamp(Number(words[2]), -1f, 1f));
+            case "move" when words.Length == 3 && Number(words[1], out float x) && Number(words[2], out float y):
+                var stick = new Vector2(Mathf.Clamp(x, -1f, 1f), Mathf.Clamp(y, -1f, 1f));
                 bool letGo = stick.x == 0 && stick.y == 0;
                 input.OnMove(new InputAction.CallbackContext(letGo ? InputActionPhase.Canceled : InputActionPhase.Performed, stick));
                 break;
@@ -81,8 +86,8 @@ public static class Program
             case "boost":
                 input.OnBoost(press);
                 break;
-            case "wait" when words.Length == 2:
-                Wait(Number(words[1]));
+            case "wait" when words.Length == 2 && Number(words[1], out float seconds):
+                Wait(seconds);
                 return Screen();
             case "look":
                 return Look() + "\n" + Screen();
@@ -95,7 +100,7 @@ public static class Program
         return Screen();
     }
 
-    static float Number(string word) => float.Parse(word, CultureInfo.InvariantCulture);
+    static bool Number(string word, out float value) => float.TryParse(word, NumberStyles.Float, CultureInfo.InvariantCulture, out value);
 
     public static string Screen()
     {
