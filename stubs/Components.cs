@@ -101,14 +101,12 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        [NonSerialized] readonly Dictionary<string, float> floats = new Dictionary<string, float>();
-
         /// <summary>
         /// Stand-in only: a plain named material.
         /// </summary>
         public Material(string name) { this.name = name; }
 
-        public void SetFloat(string name, float value) { floats[name] = value; }
+        public void SetFloat(string name, float value) { }
     }
 
     public class Mesh : Object

@@ -144,16 +144,7 @@ namespace Cinemachine
 
     public class CinemachineImpulseSource : MonoBehaviour
     {
-        /// <summary>
-        /// Stand-in only: how many impulses this source has generated.
-        /// </summary>
-        [NonSerialized] public int generated;
-
-        public void GenerateImpulse()
-        {
-            generated++;
-            Console.WriteLine("[camera] impulse from " + name);
-        }
+        public void GenerateImpulse() => Console.WriteLine("[camera] impulse from " + name);
     }
 }
 
