@@ -154,12 +154,16 @@ public static class GameScene
     {
         for (int i = 0; i < fields.Length; i += 2)
         {
-            FieldInfo f = null;
-            for (Type t = target.GetType(); f == null; t = t.BaseType)
-                f = t.GetField((string)fields[i], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            FieldInfo f = Field(target.GetType(), (string)fields[i]);
             f.SetValue(target, fields[i + 1] is string name && f.FieldType.IsEnum ? Enum.Parse(f.FieldType, name) : fields[i + 1]);
         }
     }
+
+    /// <summary>
+    /// The field of that name, whatever its access, on the type or a base type.
+    /// </summary>
+    public static FieldInfo Field(Type type, string name) =>
+        type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) ?? Field(type.BaseType, name);
 
     static BoxCollider Box(GameObject go, Vector3 size, float centerY, bool trigger) =>
         Add<BoxCollider>(go, "size", size, "center", new Vector3(0, centerY, 0), "isTrigger", trigger);

@@ -53,10 +53,7 @@ public abstract class SceneTest
         return heard.ToString();
     }
 
-    static FieldInfo Field(Type type, string name) =>
-        type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) ?? Field(type.BaseType, name);
-
-    protected static T Get<T>(object target, string field) => (T)Field(target.GetType(), field).GetValue(target);
+    protected static T Get<T>(object target, string field) => (T)GameScene.Field(target.GetType(), field).GetValue(target);
 
     protected static void Set(object target, string field, object value) => GameScene.Set(target, field, value);
 
