@@ -31,7 +31,7 @@ public class BloodVFX : MonoBehaviour
 
         Rigidbody rb = other.GetComponent<Rigidbody>();
 
-        for (int i = 0; i < numCollisionEvents; i++)
+        for (int i = 0; i < numCollisionEvents && decalCount < decalLimitPerPS; i++)
         {
             if (rb)
             {

@@ -309,7 +309,7 @@ public class CarController : MonoBehaviour
 
 	public void DecreaseAcceleration()
 	{
-		rb.velocity = rb.velocity.normalized * (rb.velocity.magnitude - slowDownOnEnemyHitAmount);
+		rb.velocity = rb.velocity.normalized * Mathf.Max(0f, rb.velocity.magnitude - slowDownOnEnemyHitAmount);
 	}
 
 	/// <summary>

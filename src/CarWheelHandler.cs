@@ -45,7 +45,7 @@ public class CarWheelHandler : MonoBehaviour
         }
         else
         {
-            leftFrontWheel.transform.localRotation = Quaternion.Lerp(rightFrontWheel.transform.localRotation, Quaternion.Euler(0, 0, 0), Time.deltaTime * 5);
+            leftFrontWheel.transform.localRotation = Quaternion.Lerp(leftFrontWheel.transform.localRotation, Quaternion.Euler(0, 0, 0), Time.deltaTime * 5);
             rightFrontWheel.transform.localRotation = Quaternion.Lerp(rightFrontWheel.transform.localRotation, Quaternion.Euler(0, 0, 0), Time.deltaTime * 5);
         }
     }

@@ -69,6 +69,10 @@ public class EnemyMovement : MonoBehaviour
 
     void FixedUpdate()
     {
+        // Cached for the steering helpers; they read this field, so it is set before avoidance or
+        // the chosen behaviour runs.
+        XZRBPos = new Vector3(RB.position.x, 0.0f, RB.position.z);
+
         // Avoidance and the chosen behaviour are exclusive: when a feeler hits, only the avoidance
         // seek adds acceleration this step.
         if (!AvoidObstacles())
@@ -95,10 +99,6 @@ public class EnemyMovement : MonoBehaviour
     {
         Vector3 TargetPos = new Vector3(CarRB.position.x, 0.0f, CarRB.position.z);
         Vector3 TargetVelocity = new Vector3(CarRB.velocity.x, 0.0f, CarRB.velocity.z);
-
-        // Cached for the steering helpers below; they read this field, so it must be set before
-        // any of them run.
-        XZRBPos = new Vector3(RB.position.x, 0.0f, RB.position.z);
 
         List<GameObject> AllEnemies = EnemySpawnManager.Instance.EnemiesInPlay;
         List<GameObject> RelevantEnemies = new List<GameObject>();
@@ -444,7 +444,8 @@ public class EnemyMovement : MonoBehaviour
                     float Length;
                     Length = (C1.point - Hit1).magnitude;
                     out_CollisionPoint = C1.point + C1.normal * (Length * ObstacleAvoidStrength); 
-                    Seek(out_CollisionPoint);
+                    Vector3 Target3 = new Vector3(out_CollisionPoint.x, 0.0f, out_CollisionPoint.z);
+                    Seek(Target3);
                     return true;
                 }
                 else

@@ -195,12 +195,12 @@ public class Tile : MonoBehaviour
         int index = 0;
         float cumulativeWeight = _entries[0].weight;
 
-        while (cumulativeWeight < choice && index < _entries.Count)
+        while (cumulativeWeight < choice && index < _entries.Count - 1)
         {
             index++;
             cumulativeWeight += _entries[index].weight;
         }
-        // The clamp keeps the index in range when the weights sum to less than totalWeight.
+        // The walk stops at the last entry, so a roll past the summed weights picks that one.
         return _entries[Mathf.Min(index, _entries.Count-1)].obstacle;
     }
 
@@ -223,7 +223,7 @@ public class Tile : MonoBehaviour
         //also remove all enemies
         var colliders = Physics.OverlapBox(
             overlapCollider.bounds.center,
-            overlapCollider.bounds.extents / 2);
+            overlapCollider.bounds.extents);
 
         foreach (Collider col in colliders)
         {

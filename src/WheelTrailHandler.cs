@@ -26,8 +26,8 @@ public class WheelTrailHandler : MonoBehaviour
     [SerializeField] private Material startColor;
     [SerializeField] private Material bloodColor;
     /// <summary>
-    /// Counts down from one second only while the bloody trail is on, and is reset to 1 when it
-    /// reaches zero.
+    /// Counts down from one second only while the bloody trail is on, and is reset to 1 on each hit
+    /// and when it reaches zero.
     /// </summary>
     private float bloodyTrailTimer = 1;
     private bool bloodyTrailEnabled = false;
@@ -53,9 +53,14 @@ public class WheelTrailHandler : MonoBehaviour
         leftWheelDirt.Stop();
         rightWheelDirt.Stop();
 
-        // Subscribes on every Awake and never unsubscribes here, so the handler stays on the
-        // static event.
+        // Subscribes to a static event, so OnDestroy must unsubscribe or the event keeps calling a
+        // destroyed handler.
         GameManager.OnBoost += BoostVFX;
+    }
+
+    private void OnDestroy()
+    {
+        GameManager.OnBoost -= BoostVFX;
     }
 
     public void BoostVFX(int _boost)
@@ -118,6 +123,7 @@ public class WheelTrailHandler : MonoBehaviour
     public void ChangeTrailColorBloody()
     {
         bloodyTrailEnabled = true;
+        bloodyTrailTimer = 1;
         leftTrailRenderer.material = bloodColor;
         rightTrailRenderer.material = bloodColor;
     }

@@ -153,6 +153,7 @@ namespace UnityEngine
         public static float Abs(float f) => Math.Abs(f);
         public static int Abs(int i) => Math.Abs(i);
         public static int Min(int a, int b) => Math.Min(a, b);
+        public static float Max(float a, float b) => Math.Max(a, b);
         public static int FloorToInt(float f) => (int)MathF.Floor(f);
         public static float Sin(float f) => MathF.Sin(f);
         public static float Acos(float f) => MathF.Acos(f);

@@ -76,11 +76,14 @@ public class JobTests : SceneTest
     public void BoostSpendsAChargeToPushTheCar()
     {
         Play();
+        ParticleSystem unloaded = Get<ParticleSystem>(All<WheelTrailHandler>()[0], "boostVFX");
+        Play();
         Do("move 0 1", "wait 2");
         string heard = Heard("boost");
         Assert.Contains("[sound] Woosh", heard);
         Assert.Contains("[camera] impulse from Rumble", heard);
         Assert.True(Car.GetVelocityMagnitude() > 35);
+        Assert.False(unloaded.isPlaying);
         Assert.Equal(0, GameScene.Charges.Count(c => c.enabled));
         var aberration = Get<UnityEngine.Rendering.Universal.ChromaticAberration>(Car.postProcessingControl, "myChromaticAberration");
         Assert.True(aberration.intensity.value > 2.5f);
@@ -130,6 +133,16 @@ public class JobTests : SceneTest
         }
         Assert.True(Vector3.Distance(seeker.transform.position, CarAt) < before - 10);
         Assert.True(widest > 1f);
+
+        // One back from the pool steers off from where it now stands, not where it last was.
+        Play(skipIntro: false);
+        GameObject reused = Enemy(new Vector3(0, 2.6f, 100), "SEEK");
+        Do("wait 2");
+        Spawner.DespawnEnemy(reused);
+        Obstacle(EObstacleMobility.Static, new Vector3(-20, 0, 10));
+        Assert.Same(reused, Enemy(new Vector3(-20, 2.6f, 20), "SEEK"));
+        Do("wait 1");
+        Assert.True(reused.transform.position.z > 13);
     }
 
     [Fact]
@@ -161,6 +174,12 @@ public class JobTests : SceneTest
         Assert.Equal("100", GameScene.ScoreText.text);
         Assert.Equal(0.5f, Car.boostMeter);
         Assert.True(PlayerManager.Instance.PlayerOneFuel > fuel);
+
+        Play();
+        Do("move 0 1", "wait 0.2");
+        Enemy(CarAt + new Vector3(0, 2, 4));
+        Do("wait 0.05");
+        Assert.True(Vector3.Dot(Car.transform.forward, Car.GetComponent<Rigidbody>().velocity) >= 0);
     }
 
     [Fact]
@@ -272,6 +291,7 @@ public class JobTests : SceneTest
         Tile back = tiles.First(t => t.transform.position.z == -150 && t.Obstacles.Count > 0);
         Obstacle onBack = back.Obstacles[0];
         GameObject enemy = Enemy(back.transform.position + new Vector3(0, 2.6f, 0));
+        GameObject nearEdge = Enemy(back.transform.position + new Vector3(20, 2.6f, -20));
 
         Car.transform.position = new Vector3(0, 0.6f, 30);
         Do("wait 0.1");
@@ -282,6 +302,7 @@ public class JobTests : SceneTest
         Assert.True(back == null && onBack == null);
         Assert.False(enemy.activeSelf);
         Assert.Contains(enemy, Spawner.EnemyPool);
+        Assert.Contains(nearEdge, Spawner.EnemyPool);
     }
 
     [Fact]
@@ -319,6 +340,8 @@ public class JobTests : SceneTest
         Vector3[] points = Enumerable.Range(0, 15).Select(i => new Vector3(i, 0, 0)).ToArray();
         blood.Collide(Obstacle(EObstacleMobility.Static, new Vector3(0, 0, 40)).gameObject, points);
         Assert.DoesNotContain(All<MeshRenderer>(), r => r.name == "BloodDecal(Clone)");
+        blood.Collide(Car.gameObject, points);
+        Assert.Equal(10, All<MeshRenderer>().Count(r => r.name == "BloodDecal(Clone)"));
         blood.Collide(Car.gameObject, points);
         Assert.Equal(10, All<MeshRenderer>().Count(r => r.name == "BloodDecal(Clone)"));
     }

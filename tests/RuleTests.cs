@@ -18,6 +18,7 @@ public class RuleTests : SceneTest
         int heavyPicks = Enumerable.Range(0, 4000).Count(_ => Call(tile, "SelectRandomObstacle", entries, 4f) == (object)heavy);
 
         Assert.InRange(heavyPicks / 4000f, 0.72f, 0.78f);
+        Assert.Same(heavy, Call(tile, "SelectRandomObstacle", entries, 1000f));
         Assert.Null(Call(tile, "SelectRandomObstacle", new List<ObstacleTableEntry>(), 4f));
     }
 
