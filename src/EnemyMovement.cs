@@ -58,8 +58,9 @@ public class EnemyMovement : MonoBehaviour
         RB = GetComponent<Rigidbody>();
         CarRB = EnemySpawnManager.Instance.Player.GetComponent<Rigidbody>();
         Collider = GetComponent<SphereCollider>();
-        // Raycast mask for avoidance: layers 10 and 11 plus whatever layer is named "Ground".
-        ObstacleAvoidLayer = (1 << 10) | (1 << 11) | (1 << LayerMask.NameToLayer("Ground"));
+        // Raycast mask for avoidance: the two blocking obstacle layers plus whatever layer is named
+        // "Ground".
+        ObstacleAvoidLayer = (1 << (int)EObstacleLayerMask.StaticBlocking) | (1 << (int)EObstacleLayerMask.DynamicBlocking) | (1 << LayerMask.NameToLayer("Ground"));
     }
 
     float GetSeparationRange()
@@ -228,12 +229,11 @@ public class EnemyMovement : MonoBehaviour
     {
         Vector3 Direction = Vector3.Normalize(XZRBPos - _TargetPosition);
         Vector3 TargetVelocityNormalized = _TargetVelocity.normalized;
-        // Despite the name this holds an angle in degrees, not a dot product.
-        float Dot = Vector3.Angle(Direction, TargetVelocityNormalized);
+        float Angle = Vector3.Angle(Direction, TargetVelocityNormalized);
 
         // When the angle is small, prediction is skipped and the target's current position is
         // chased directly.
-        if (Dot < 15.0f)
+        if (Angle < 15.0f)
         {
             Seek(_TargetPosition);
             return;
@@ -393,13 +393,13 @@ public class EnemyMovement : MonoBehaviour
         Vector3 Ahead2 = Vector3.RotateTowards(RB.velocity * ObstacleFeelerLength, Perpendicular, ObstacleFeelerAngleRad, 0.0f);
         Vector3 Ahead3 = Vector3.RotateTowards(RB.velocity * ObstacleFeelerLength, Perpendicular, -ObstacleFeelerAngleRad, 0.0f);
 
-        Vector3 Hit1 = RB.transform.position;
+        Vector3 FeelerOrigin = RB.transform.position;
 
         RaycastHit C1;
-        bool Collision1 = Physics.Raycast(Hit1, Ahead2.normalized, out C1, Ahead2.magnitude, ObstacleAvoidLayer);
+        bool Collision1 = Physics.Raycast(FeelerOrigin, Ahead2.normalized, out C1, Ahead2.magnitude, ObstacleAvoidLayer);
 
         RaycastHit C2;
-        bool Collision2 = Physics.Raycast(Hit1, Ahead3.normalized, out C2, Ahead3.magnitude, ObstacleAvoidLayer);
+        bool Collision2 = Physics.Raycast(FeelerOrigin, Ahead3.normalized, out C2, Ahead3.magnitude, ObstacleAvoidLayer);
 
         if (Collision1 && Collision2)
         {
@@ -408,12 +408,12 @@ public class EnemyMovement : MonoBehaviour
             if(C1.normal == C2.normal)
             {
                 Vector3 OffsetPos;
-                float AnotherAheadLength = (C1.point - Hit1).magnitude;
-                float ACA2 = (C2.point - Hit1).magnitude;
+                float HitDistance1 = (C1.point - FeelerOrigin).magnitude;
+                float HitDistance2 = (C2.point - FeelerOrigin).magnitude;
                 float Length;
-                if (AnotherAheadLength < ACA2)
+                if (HitDistance1 < HitDistance2)
                 {
-                    OffsetPos = Hit1 + Ahead3 - C2.point;
+                    OffsetPos = FeelerOrigin + Ahead3 - C2.point;
                     Length = OffsetPos.magnitude;
                     out_CollisionPoint = C2.point + C2.normal * (Length * ObstacleAvoidStrength);
                     Vector3 FinalTarget = new Vector3(out_CollisionPoint.x, 0.0f, out_CollisionPoint.z);
@@ -422,7 +422,7 @@ public class EnemyMovement : MonoBehaviour
                 }
                 else
                 {
-                    OffsetPos = Hit1 + Ahead2 - C1.point;
+                    OffsetPos = FeelerOrigin + Ahead2 - C1.point;
                     Length = OffsetPos.magnitude;
                     out_CollisionPoint = C1.point + C1.normal * (Length * ObstacleAvoidStrength);
                     Vector3 FinalTarget = new Vector3(out_CollisionPoint.x, 0.0f, out_CollisionPoint.z);
@@ -436,25 +436,25 @@ public class EnemyMovement : MonoBehaviour
                 // hits are handled.
                 InCornerTrap = true;
                 
-                float AheadLength = (C1.point - Hit1).magnitude;
-                float ACA2 = (C2.point - Hit1).magnitude;
+                float HitDistance1 = (C1.point - FeelerOrigin).magnitude;
+                float HitDistance2 = (C2.point - FeelerOrigin).magnitude;
 
-                if (AheadLength >= ACA2)
+                if (HitDistance1 >= HitDistance2)
                 {
                     float Length;
-                    Length = (C1.point - Hit1).magnitude;
+                    Length = (C1.point - FeelerOrigin).magnitude;
                     out_CollisionPoint = C1.point + C1.normal * (Length * ObstacleAvoidStrength); 
-                    Vector3 Target3 = new Vector3(out_CollisionPoint.x, 0.0f, out_CollisionPoint.z);
-                    Seek(Target3);
+                    Vector3 FinalTarget = new Vector3(out_CollisionPoint.x, 0.0f, out_CollisionPoint.z);
+                    Seek(FinalTarget);
                     return true;
                 }
                 else
                 {
                     float Length;
-                    Length = (C2.point - Hit1).magnitude;
+                    Length = (C2.point - FeelerOrigin).magnitude;
                     out_CollisionPoint = C2.point + C2.normal * (Length * ObstacleAvoidStrength);
-                    Vector3 Target3 = new Vector3(out_CollisionPoint.x, 0.0f, out_CollisionPoint.z);
-                    Seek(Target3);
+                    Vector3 FinalTarget = new Vector3(out_CollisionPoint.x, 0.0f, out_CollisionPoint.z);
+                    Seek(FinalTarget);
                     return true;
                 }
             }
@@ -467,18 +467,18 @@ public class EnemyMovement : MonoBehaviour
                 // In a corner trap the push runs along the surface, a tangent from the normal,
                 // instead of straight off it.
                 Vector3 Normal = Vector3.Cross(C1.normal, Vector3.down);
-                OffsetPos = (Hit1 + Ahead2) - C1.point;
+                OffsetPos = (FeelerOrigin + Ahead2) - C1.point;
                 out_CollisionPoint = C1.point + Normal * (OffsetPos.magnitude * ObstacleAvoidStrength);
-                Vector3 Target3 = new Vector3(out_CollisionPoint.x, 0.0f, out_CollisionPoint.z);
-                Seek(Target3);
+                Vector3 FinalTarget = new Vector3(out_CollisionPoint.x, 0.0f, out_CollisionPoint.z);
+                Seek(FinalTarget);
                 return true;
             }
             else
             {
-                Vector3 OffsetPos = (Hit1 + Ahead2) - C1.point;
+                Vector3 OffsetPos = (FeelerOrigin + Ahead2) - C1.point;
                 out_CollisionPoint = C1.point + C1.normal * (OffsetPos.magnitude * ObstacleAvoidStrength);
-                Vector3 Target3 = new Vector3(out_CollisionPoint.x, 0.0f, out_CollisionPoint.z);
-                Seek(Target3);
+                Vector3 FinalTarget = new Vector3(out_CollisionPoint.x, 0.0f, out_CollisionPoint.z);
+                Seek(FinalTarget);
                 return true;
 
             }
@@ -490,18 +490,18 @@ public class EnemyMovement : MonoBehaviour
                 Vector3 OffsetPos;
 
                 Vector3 Normal = Vector3.Cross(C2.normal, Vector3.up);
-                OffsetPos = (Hit1 + Ahead3) - C2.point;
+                OffsetPos = (FeelerOrigin + Ahead3) - C2.point;
                 out_CollisionPoint = C2.point + Normal * (OffsetPos.magnitude * ObstacleAvoidStrength);
-                Vector3 Target3 = new Vector3(out_CollisionPoint.x, 0.0f, out_CollisionPoint.z);
-                Seek(Target3);
+                Vector3 FinalTarget = new Vector3(out_CollisionPoint.x, 0.0f, out_CollisionPoint.z);
+                Seek(FinalTarget);
                 return true;
             }
             else
             {
-                Vector3 OffsetPos = (Hit1 + Ahead3) - C2.point;
+                Vector3 OffsetPos = (FeelerOrigin + Ahead3) - C2.point;
                 out_CollisionPoint = C2.point + C2.normal * (OffsetPos.magnitude * ObstacleAvoidStrength);
-                Vector3 Target3 = new Vector3(out_CollisionPoint.x, 0.0f, out_CollisionPoint.z);
-                Seek(Target3);
+                Vector3 FinalTarget = new Vector3(out_CollisionPoint.x, 0.0f, out_CollisionPoint.z);
+                Seek(FinalTarget);
                 return true;
             }
         }
