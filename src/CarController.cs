@@ -141,16 +141,16 @@ public class CarController : MonoBehaviour
 
 		// Turning scales with speed: full rate at 8 units/s or more, none when stopped. At 4
 		// units/s each step turns half of turnFactor.
-		float minSpeed = rb.velocity.magnitude / 8;
-		minSpeed = Mathf.Clamp01(minSpeed);
+		float speedFactor = rb.velocity.magnitude / 8;
+		speedFactor = Mathf.Clamp01(speedFactor);
 
 		// rotationAngle is the car's absolute yaw. MoveRotation sets pitch and roll to zero and
 		// replaces any spin from collisions.
-		rotationAngle += steeringInput * turnFactor * minSpeed;	
+		rotationAngle += steeringInput * turnFactor * speedFactor;	
 
-		Quaternion forgetRot = Quaternion.Euler(0, rotationAngle, 0);
+		Quaternion targetRotation = Quaternion.Euler(0, rotationAngle, 0);
 
-		rb.MoveRotation(forgetRot);
+		rb.MoveRotation(targetRotation);
 	}
 	
 	public void KillOrthogonalVelocity()
@@ -198,7 +198,7 @@ public class CarController : MonoBehaviour
 		{
 			Vector3 velocity = rb.velocity;
 			Vector3 hitNormal = rampHit.normal;
-			float nourml = Mathf.Acos(Vector3.Dot(velocity, hitNormal) / velocity.magnitude * hitNormal.magnitude) - 90;
+			float rampAngle = Mathf.Acos(Vector3.Dot(velocity, hitNormal) / velocity.magnitude * hitNormal.magnitude) - 90;
 
 
 			engineForceVector = transform.forward * accelerationInput * accelerationFactor;
