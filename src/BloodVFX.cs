@@ -35,9 +35,9 @@ public class BloodVFX : MonoBehaviour
         {
             if (rb)
             {
-                Vector3 vel = collisionEvents[i].intersection;
+                Vector3 hitPoint = collisionEvents[i].intersection;
 
-                GameObject decalObject = Instantiate(bloodDecalPrefab, vel, Quaternion.identity);
+                GameObject decalObject = Instantiate(bloodDecalPrefab, hitPoint, Quaternion.identity);
 
                 // Lays the decal flat with 90 degrees on X and gives it a random spin and size, so
                 // repeated splats vary.

@@ -115,9 +115,9 @@ public class GameManager : MonoBehaviour
         OnSpeedChange?.Invoke(_speed);
     }
 
-    public void ScoreUpdateEvent(int _combo)
+    public void ScoreUpdateEvent(int _score)
     {
-        OnScoreCountUpdate?.Invoke(_combo);
+        OnScoreCountUpdate?.Invoke(_score);
     }
 
     public void ComboUpdateEvent(int _combo)

@@ -80,7 +80,7 @@ public class WheelTrailHandler : MonoBehaviour
 
         leftWheelDirtEmissionModule.rateOverTime = wheelDirtEmissionRate;
         rightWheelDirtEmissionModule.rateOverTime = wheelDirtEmissionRate;
-        if (carController.IsTireScreeching(out float lateralDistance, out bool isBraking))
+        if (carController.IsTireScreeching(out float lateralVelocity, out bool isBraking))
         {
             leftTrailRenderer.emitting = true;
             rightTrailRenderer.emitting = true;
@@ -96,7 +96,7 @@ public class WheelTrailHandler : MonoBehaviour
             if (isBraking)
                 wheelDirtEmissionRate = 30f;
             else
-                wheelDirtEmissionRate = Mathf.Abs(lateralDistance) * 2f;
+                wheelDirtEmissionRate = Mathf.Abs(lateralVelocity) * 2f;
         }
         else
         {
