@@ -117,7 +117,7 @@ public class EnemySpawnManager : MonoBehaviour
 
     bool CanEnemySpawnHere(Vector3 _pos)
     {
-        return Physics.OverlapSphere(_pos, MinSpawnDistanceFromObstacle, (int)SpawnObstacles).Length == 0;
+        return Physics.OverlapSphere(_pos, MinSpawnDistanceFromObstacle, SpawnObstacles).Length == 0;
     }
 
     void CheckDespawnEnemies()

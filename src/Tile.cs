@@ -165,7 +165,7 @@ public class Tile : MonoBehaviour
                     newObstacle.transform.SetParent(gameObject.transform);
                     // The offset spans plus or minus 25 local units before the tile scale is
                     // applied.
-                    newObstacle.transform.transform.localPosition =
+                    newObstacle.transform.localPosition =
                         50 * new Vector3(Random.Range(-0.5f, 0.5f),
                                                     0,
                                                     Random.Range(-0.5f, 0.5f)
