@@ -35,8 +35,6 @@ public class EnvironmentManager : MonoBehaviour
 
     private void Start()
     {
-        // The result of this first call is discarded; only the second call is used.
-        CalculateLoadedCoords(LastCoord);
         HashSet<Coordinate> intialCoords = CalculateLoadedCoords(LastCoord);
         foreach (Coordinate coord in intialCoords)
         {
@@ -109,9 +107,9 @@ public class EnvironmentManager : MonoBehaviour
     public int GetTileIndexFromCoord(int x, int y)
     {
         // C# remainder keeps the sign, so negative coordinates give negative indices.
-        int index = x % GroundGridCount;
+        int x2 = x % GroundGridCount;
         int y2 = y % GroundGridCount;
-        return ((y2) * GroundGridCount) + index;
+        return ((y2) * GroundGridCount) + x2;
     }
 
     public Vector3 WorldCoordToPosition(Coordinate Coord)
