@@ -44,8 +44,6 @@ public class BloodVFX : MonoBehaviour
                 decalObject.transform.rotation = Quaternion.Euler(90f, 0f, Random.Range(0f, 360f));
                 decalObject.transform.localScale *= Random.Range(0.5f, 2f);
                 decalCount++;
-                if (decalCount >= decalLimitPerPS)
-                    break;
             }
 
         }

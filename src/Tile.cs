@@ -201,7 +201,7 @@ public class Tile : MonoBehaviour
             cumulativeWeight += _entries[index].weight;
         }
         // The walk stops at the last entry, so a roll past the summed weights picks that one.
-        return _entries[Mathf.Min(index, _entries.Count-1)].obstacle;
+        return _entries[index].obstacle;
     }
 
     public float GetTileSize()

@@ -152,7 +152,6 @@ namespace UnityEngine
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
         public static float Abs(float f) => Math.Abs(f);
         public static int Abs(int i) => Math.Abs(i);
-        public static int Min(int a, int b) => Math.Min(a, b);
         public static float Max(float a, float b) => Math.Max(a, b);
         public static int FloorToInt(float f) => (int)MathF.Floor(f);
         public static float Sin(float f) => MathF.Sin(f);
